@@ -21,6 +21,8 @@ namespace PelneVan
         private bool b_dataRead;
         //Ожидание приема данных из СОМ порта в циклах
         private UInt32 countCycleWaite;
+        //поток чтения ответа под Mono, где событие DataReceived не вызывается
+        private Thread monoReader;
         #endregion   
         #region Public
         public static byte[] BuffIn = new byte[300]; 
@@ -234,6 +236,13 @@ namespace PelneVan
             {
                 // A closed port makes this a silent no-op, with no exception and no return value.
                 comPort.Write(data, 0, len);
+                // Mono не вызывает DataReceived: пока порт открыт, ответы принимает фоновый поток
+                if (Type.GetType("Mono.Runtime") != null && (monoReader == null || !monoReader.IsAlive))
+                {
+                    monoReader = new Thread(() => { while (comPort.IsOpen) { ComPortDataReceived(comPort, null); Thread.Sleep(1); } });
+                    monoReader.IsBackground = true;
+                    monoReader.Start();
+                }
             }
         }
         #endregion

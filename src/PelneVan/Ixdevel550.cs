@@ -284,15 +284,14 @@ namespace PelneVan
         }
 
         /// <summary>
-        /// Reads the entire input buffer as UTF-8, so it matches only when the buffer decodes to
-        /// exactly "03".
+        /// Compares the version's two bytes at the start of the input buffer with "03".
         /// </summary>
         private bool TestVerPO()
         {
             try
             {
             
-                if (System.Text.Encoding.UTF8.GetString(ComPort.BuffIn) == "03")
+                if (System.Text.Encoding.UTF8.GetString(ComPort.BuffIn, 0, 2) == "03")
                 {
                     return true;
                 }

@@ -249,6 +249,7 @@ namespace PelneVan
          // overwritten even when the exchange failed.
          End:  	
 
+            lastErr = Err;
             if(Err > 0)
             {
                 countErr++;
@@ -296,9 +297,7 @@ namespace PelneVan
         }
         public void ToCommand(float f,int poz)
         {
-            // The float is multiplied by 4 before conversion, so the register receives four times
-            // the given value.
-            BitConverter.GetBytes((f*4)).CopyTo(command, 7 + poz * 4);
+            BitConverter.GetBytes((f)).CopyTo(command, 7 + poz * 4);
         }
         /// <summary>
         /// Reads the value at poz*4 in the swapped buffer; poz counts 4-byte slots, not registers.
