@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.IO.Ports;
 using System.Linq;
 using System.Windows.Forms;
@@ -34,6 +36,21 @@ namespace Tests
                 port.Close();
                 Assert.NotEqual(0, count);
                 Assert.Equal(coms.Take(count), Find<ComboBox>(form, "comboPort").Items.Cast<string>());
+            }
+        }
+
+        [Fact]
+        public void PortList_NoPortsListed_KeepsCurrentPort()
+        {
+            //в своем пространстве имен монтирования /dev без портов, остается /dev/pts для порта заменителя
+            using (var stand = new MeterStand(MeterStand.Data()))
+            {
+                string code = "var p = new PelneVan.ComPort(); p.PortName = \\\"" + stand.Port
+                    + "\\\"; string[] c = new string[0]; print(p.GetFreeComs(ref c) + \\\" \\\" + p.IsOpen);";
+                Process child = Process.Start(new ProcessStartInfo("unshare", "-m sh -c \"mount --bind /dev/pts /mnt && mount -t tmpfs none /dev"
+                    + " && mkdir /dev/pts && mount --move /mnt /dev/pts && env -u DISPLAY csharp -r:PelneVan.exe -e '" + code + "'\"")
+                    { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory });
+                Assert.Equal("0 True", child.StandardOutput.ReadToEnd().Trim());
             }
         }
 

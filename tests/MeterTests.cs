@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using PelneVan;
 using Xunit;
@@ -49,6 +50,25 @@ namespace Tests
                 //вторая запись градуировки пустая (0xFF)
                 Assert.Equal("Градуировка: 1 - " + new DateTime(2024, 3, 15).ToShortDateString() + "\n2 - "
                     + new DateTime(2025, 6, 2).ToShortDateString() + "\n", calib);
+            }
+        }
+
+        [Fact]
+        public void LoadID_SkipsDayBeyondMonth_EndsWhenSecondCrcReadFails()
+        {
+            string crc = "", name = "", id = "", ver = "", calib = "", crcP = "";
+            //первая запись градуировки - 30.02.2024: пропускается
+            using (var stand = new MeterStand(MeterStand.Data().Replace("18 03 0F 01", "18 02 1E 01")))
+            {
+                Assert.True(stand.Meter.LoadID(ref crc, ref name, ref id, ref ver, ref calib, ref crcP));
+                Assert.Equal("Градуировка: 2 - " + new DateTime(2025, 6, 2).ToShortDateString() + "\n", calib);
+            }
+            //версия 02 без регистров CRC ПО: каждое их чтение - исключение 2
+            using (var stand = new MeterStand(MeterStand.Data("02").Replace("224 x 7E 21 00 00 00 00 00 00\n", "")))
+            {
+                Task<bool> load = Task.Run(() => stand.Meter.LoadID(ref crc, ref name, ref id, ref ver, ref calib, ref crcP));
+                Assert.True(load.Wait(10000));
+                Assert.False(load.Result);
             }
         }
 

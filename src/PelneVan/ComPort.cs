@@ -136,12 +136,12 @@ namespace PelneVan
                 }
             }
             // Keeps the current port if it is still listed; otherwise the first listed port is
-            // taken.
+            // taken. With no ports listed the current port stays.
             if (lst.FirstOrDefault(it => it.Trim() == PortName) != null)
             {
                 comPort.PortName = this.PortName;
             }
-            else
+            else if (lst.Count > 0)
             { 
                 comPort.PortName = lst.FirstOrDefault();                
             }

@@ -150,9 +150,12 @@ namespace PelneVan
             while (countErr < c_COUNT)
             {
 
+                //удачное чтение ID сбрасывает countErr: сохраняем неудачи чтения CRC ПО
+                int tries = countErr;
                 Err = WRModBus550(param.Address, 3, adr_ID, 16);
                 if (Err == 0)
                 {
+                    countErr = tries;
                     byte[] outBuf = new byte[30];
                     int index = 0;
                     int countInBuf = 0;
@@ -181,7 +184,7 @@ namespace PelneVan
 
                             // Out-of-range fields are skipped so DateTime does not throw; a record
                             // that fails the check still advances through all 4 bytes.
-                            if ((year > 0) && (day > 0) && (month > 0) && month <= 12 && day <= 31 && year <= 99)
+                            if ((year > 0) && (day > 0) && (month > 0) && month <= 12 && day <= DateTime.DaysInMonth(2000 + year, month) && year <= 99)
                             {
 
                                 t = new DateTime(2000 + year, month, day);
@@ -212,7 +215,7 @@ namespace PelneVan
                     id_ver = System.Text.Encoding.UTF8.GetString(outBuf, index, 2);
 
                     // Software versions "02" and "03" also need the extra CRC read; on failure the
-                    // outer loop retries the full read.
+                    // outer loop retries the full read until c_COUNT failures in all.
                     if (id_ver == "02" || id_ver == "03")
                     {
                         Err = WRModBus550(param.Address, 3, (ushort)adr_CRC_P, 2);
