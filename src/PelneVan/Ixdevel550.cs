@@ -87,7 +87,7 @@ namespace PelneVan
              
              while (countErr < c_COUNT)
              {
-                 Err = WRModBus550(param.Address, (byte)ModBus.READ_D, 40, 1);
+                 Err = WRModBus550(param.Address, READ_D, adr_MS, 1);
                  if (Err != 0x05) 
                      break;
              }
@@ -121,7 +121,7 @@ namespace PelneVan
             // attempts fail.
             while (countErr < c_COUNT)
             {
-                Err = WRModBus550(param.Address, 3, 196, 1);
+                Err = WRModBus550(param.Address, READ_D, adr_SN, 1);
                 if (Err == 0)
                 {
                     param.sNomer = FromBufUint(0);
@@ -152,7 +152,7 @@ namespace PelneVan
 
                 //удачное чтение ID сбрасывает countErr: сохраняем неудачи чтения CRC ПО
                 int tries = countErr;
-                Err = WRModBus550(param.Address, 3, adr_ID, 16);
+                Err = WRModBus550(param.Address, READ_D, adr_ID, 16);
                 if (Err == 0)
                 {
                     countErr = tries;
@@ -218,7 +218,7 @@ namespace PelneVan
                     // outer loop retries the full read until c_COUNT failures in all.
                     if (id_ver == "02" || id_ver == "03")
                     {
-                        Err = WRModBus550(param.Address, 3, (ushort)adr_CRC_P, 2);
+                        Err = WRModBus550(param.Address, READ_D, adr_CRC_P, 2);
                         if (Err == 0)
                         {
                             ic = 0;
@@ -318,7 +318,7 @@ namespace PelneVan
             countErr = 0;
             while (countErr < c_COUNT)
             {
-                if (WRModBus550(param.Address, 3, 0, 3) == 0)
+                if (WRModBus550(param.Address, READ_D, adr_Counters, 3) == 0)
                 {
                     break;
                 }
@@ -359,7 +359,7 @@ namespace PelneVan
             // The counter layout depends on software version; if this version read fails, no
             // counters are loaded, but the steps below still run using whatever countErr has
             // reached.
-            if (WRModBus550(param.Address, 3, adr_id_ver, 1) == 0)///узнаем версию ПО
+            if (WRModBus550(param.Address, READ_D, adr_id_ver, 1) == 0)///узнаем версию ПО
             {
                 if (TestVerPO() == true)
                 {
@@ -367,7 +367,7 @@ namespace PelneVan
                     while (countErr < c_COUNT)
                     {
 
-                        if (WRModBus550(param.Address, 3, adr_Counters_New, 6) == 0)
+                        if (WRModBus550(param.Address, READ_D, adr_Counters_New, 6) == 0)
                         {
                             break;
                         }
@@ -400,7 +400,7 @@ namespace PelneVan
             }
             while (countErr < c_COUNT)
             {
-                if (WRModBus550(param.Address, 3, adr_MFiltrs, 16) == 0)
+                if (WRModBus550(param.Address, READ_D, adr_MFiltrs, 16) == 0)
                 {
                     break;
                 }
@@ -454,7 +454,7 @@ namespace PelneVan
             // left.
             while (countErr < c_COUNT)
             {
-                if (WRModBus550(param.Address, 3, (ushort)adr_VerPO, 4) == 0)
+                if (WRModBus550(param.Address, READ_D, adr_VerPO, 4) == 0)
                 {
                     break;
                 }
@@ -520,7 +520,7 @@ namespace PelneVan
                     ToCommand(param.GyeMax, k++);                                     //Гистерезис   k = 10  
                     ToCommand(param.OutFreqMax, k++);                                 //выходная с частота m3m3h        k=11
 
-                    addr = 0xBC; len = 12;                                            //адрес и длина
+                    addr = adr_MFiltrs; len = 12;                                            //адрес и длина
                     break;
                 case 2:
                     ToCommand(param.KoefOutPulse, 0);                               //0x09  k = 0              
@@ -530,24 +530,24 @@ namespace PelneVan
                     ToCommand(param.MinRashod, 4);
                     ToCommand(param.MaxRashod, 5);
                     len = 6;
-                    addr = 0xCE;
+                    addr = adr_WImpuls;
                     break;
                 case 1:  // Запись температур для градуировки 
                     ToCommand(param.CalibrTemper, 0);//Температура для градуировки
                     len = 1;
-                    addr = 0xCA;
+                    addr = adr_Temper;
                     break;
                 case 3:
                     ToCommand(param.sNomer, 0);//Серийный номер
                     len = 1;
-                    addr = 0xC4;
+                    addr = adr_SN;
                     break;
             }
 
             bar.Value += 40;
             while (countErr < c_COUNT)
             {
-                if (WRModBus550(param.Address, 16, addr, len) == 0)
+                if (WRModBus550(param.Address, WRITE_D, addr, len) == 0)
                     break;
             }
             if (countErr < c_COUNT)
@@ -559,7 +559,7 @@ namespace PelneVan
                 ToCommand(param.regControl, 0);
                 while (countErr < c_COUNT)
                 {
-                    if (WRModBus550(param.Address, 16, 218, 1) == 0)
+                    if (WRModBus550(param.Address, WRITE_D, adr_RUS, 1) == 0)
                         break;
                 }
                 if (countErr < c_COUNT)
@@ -573,10 +573,10 @@ namespace PelneVan
                         countErr = 0;
                         ToCommand(param.sNomer, 0);//Серийный номер
                         len = 1;
-                        addr = 0xC4;
+                        addr = adr_SN;
                         while (countErr < c_COUNT)
                         {
-                            if (WRModBus550(param.Address, 16, addr, 1) == 0)
+                            if (WRModBus550(param.Address, WRITE_D, addr, 1) == 0)
                             {
                                 break;
                             }
@@ -630,7 +630,7 @@ namespace PelneVan
             while (countErr < c_COUNT)
             {
 
-                if (WRModBus550(this.param.Address, 16, 44, 1) == 0)
+                if (WRModBus550(this.param.Address, WRITE_D, adr_WM, 1) == 0)
                 {
                     break;
                 }
@@ -642,7 +642,7 @@ namespace PelneVan
                 while (countErr < c_COUNT)
                 {
 
-                    if (WRModBus550(this.param.Address, 3, 44, 1) == 0)
+                    if (WRModBus550(this.param.Address, READ_D, adr_WM, 1) == 0)
                     {
                         if (FromBufUint(0) == 0 && param == 2)
                         {

@@ -149,7 +149,7 @@ namespace PelneVan
 
             command[0] = slave;
 
-            if(function == 16 || function == 03)
+            if(function == WRITE_D || function == READ_D)
             {
                 command[1] = function;
              }
@@ -190,7 +190,7 @@ namespace PelneVan
             //клиентская команда
             int size = 8; 
 
-            if(function == 16)//если пишем данные - добавляем их к запросу.
+            if(function == WRITE_D)//если пишем данные - добавляем их к запросу.
             {
                  command[6] = (byte)(Len);
                  size++;
