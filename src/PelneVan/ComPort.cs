@@ -118,7 +118,6 @@ namespace PelneVan
         public int GetFreeComs(ref string[] coms)
         {
             int count = 0;
-            string s = comPort.PortName;
             if (comPort.IsOpen)
             { 
                 // SerialPort does not allow PortName to change while the port is open, so the port

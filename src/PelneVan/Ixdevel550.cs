@@ -59,9 +59,6 @@ namespace PelneVan
 
 
         private ParametrsIxdevel550 param;
-        private float[] temp_f = new float[25];
-        private uint[] temp_d = new uint[25];
-        private ushort[] temp_w = new ushort[25];
 
         #region Работа с ID 
 
@@ -202,7 +199,6 @@ namespace PelneVan
                     // Skips 2 bytes after the records; the identifier CRC is the next 2 bytes, low
                     // byte first, and 4 bytes are consumed in total.
                     index += 2;
-                    ic = 0;
                     ic = outBuf[index + 1];
                     ic <<= 8;
                     ic += outBuf[index];
@@ -221,7 +217,6 @@ namespace PelneVan
                         Err = WRModBus550(param.Address, READ_D, adr_CRC_P, 2);
                         if (Err == 0)
                         {
-                            ic = 0;
                             ic = ComPort.BuffIn[0x01];
                             ic <<= 8;
                             ic += ComPort.BuffIn[0x00];
@@ -280,7 +275,7 @@ namespace PelneVan
                str += iter.ToString() + " мин. ";
             }
 
-            str += ((UInt32)time).ToString() + " c.";
+            str += time.ToString() + " c.";
 
             return str;
 
@@ -431,7 +426,7 @@ namespace PelneVan
                 // Scale for the older counters comes from pulses per litre: 3.6 times 100 from
                 // 1000 up, times 10 from 100, times 1 from 10, times 0.1 below 10. For example
                 // KoefOutPulse 250 gives 36.
-                Single koef = (float)3.6;
+                float koef = 3.6f;
                 if (param.KoefOutPulse >= 1000.0)
                     koef *= 100;
                 else

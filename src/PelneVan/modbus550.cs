@@ -77,7 +77,7 @@ namespace PelneVan
                 // equals crc ^= data for a 16-bit register.
                 CRCH = (byte)(crcValue & 0xFF);
                 crcValue = (ushort)(crcValue & 0xFF00);
-                crcValue = (ushort)(crcValue + (ushort)(dataBuff[i] ^ CRCH));
+                crcValue = (ushort)(crcValue + (dataBuff[i] ^ CRCH));
 		        for (int j = 0; j < 8; j++) 	    
 		        {
 			        if ((crcValue & 1) == 1) 
@@ -289,15 +289,15 @@ namespace PelneVan
         /// </summary>
         public void ToCommand(ushort f,int poz)
         {
-            BitConverter.GetBytes((f)).CopyTo(command,7+poz*4);
+            BitConverter.GetBytes(f).CopyTo(command,7+poz*4);
         }
         public void ToCommand(uint   f, int poz)
         {
-            BitConverter.GetBytes((f)).CopyTo(command, 7 + poz * 4);
+            BitConverter.GetBytes(f).CopyTo(command, 7 + poz * 4);
         }
         public void ToCommand(float f,int poz)
         {
-            BitConverter.GetBytes((f)).CopyTo(command, 7 + poz * 4);
+            BitConverter.GetBytes(f).CopyTo(command, 7 + poz * 4);
         }
         /// <summary>
         /// Reads the value at poz*4 in the swapped buffer; poz counts 4-byte slots, not registers.
@@ -313,8 +313,7 @@ namespace PelneVan
       
         public ushort	FromBufUshort(int poz)	//Достать unsigned short
         {
-            int Ans = BitConverter.ToUInt16(ComPort.BuffIn, poz * 4);
-            return (ushort)Ans;
+            return BitConverter.ToUInt16(ComPort.BuffIn, poz * 4);
         }
 
         /// <summary>
