@@ -605,27 +605,26 @@ namespace PelneVan
             if (IsOpen == false)
                 return r;
 
-            if (this.param.Address == 0)
+            if (param.Address == 0)
                 return r;
 
 
-            // This local hides the field; this.param gives the meter address.
-            uint param = 1;
+            uint state = 1;
             if (t == ComCalibrate.cansel)
             {
-                param = 2;
+                state = 2;
             }
 
             if (t == ComCalibrate.restart)
             {
-                param = 4;
+                state = 4;
             }
-            ToCommand(param, 0);
+            ToCommand(state, 0);
             countErr = 0;
             while (countErr < c_COUNT)
             {
 
-                if (WRModBus550(this.param.Address, WRITE_D, adr_WM, 1) == 0)
+                if (WRModBus550(param.Address, WRITE_D, adr_WM, 1) == 0)
                 {
                     break;
                 }
@@ -637,15 +636,15 @@ namespace PelneVan
                 while (countErr < c_COUNT)
                 {
 
-                    if (WRModBus550(this.param.Address, READ_D, adr_WM, 1) == 0)
+                    if (WRModBus550(param.Address, READ_D, adr_WM, 1) == 0)
                     {
-                        if (FromBufUint(0) == 0 && param == 2)
+                        if (FromBufUint(0) == 0 && state == 2)
                         {
                             r = true;
                             break;
                         }
 
-                        if (FromBufUint(0) == 1 && param == 1)
+                        if (FromBufUint(0) == 1 && state == 1)
                         {
                             r = true;
                             break;
