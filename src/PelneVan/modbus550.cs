@@ -112,9 +112,9 @@ namespace PelneVan
             Write(data,len);
         }
         /// <summary>
-        /// Expected reply length: a write (16) always answers with 8 bytes, a read with 5 plus the
-        /// byte count taken from request bytes 4-5. That field already holds count*2, so doubling
-        /// it again gives a read of 3 words 5 + 6*2 = 17.
+        /// Expected reply length: a write (16) always answers with 8 bytes, a read with 5 plus two
+        /// bytes for each register asked in request bytes 4-5, so a read of 3 values (6 registers)
+        /// gives 5 + 6*2 = 17.
         /// </summary>
         private void SetCommInLen(byte[] data)
         {
@@ -169,9 +169,8 @@ namespace PelneVan
             command[2] = (byte)(address>>8);
             command[3] = (byte)(address);
 
-            // Bytes 4-5 carry count*2, not the register count, so the meter receives double the
-            // requested number; count 3 sends 6. The 127 limit therefore allows at most 63 words
-            // from the caller.
+            // Bytes 4-5 carry the register count, two 16-bit registers per 32-bit value, so count 3
+            // asks for 6. The 127 limit therefore allows at most 63 values from the caller.
             ushort Len = (ushort)(count*2);//длина данных в байтах.
 
             if(Len>127)
