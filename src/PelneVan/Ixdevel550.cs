@@ -515,7 +515,7 @@ namespace PelneVan
                     ToCommand(param.GyeMax, k++);                                     //Гистерезис   k = 10  
                     ToCommand(param.OutFreqMax, k++);                                 //выходная с частота m3m3h        k=11
 
-                    addr = adr_MFiltrs; len = 12;                                            //адрес и длина
+                    addr = adr_MFiltrs; len = 12;                                     //адрес и длина
                     break;
                 case 2:
                     ToCommand(param.KoefOutPulse, 0);                               //0x09  k = 0              
